@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using TA.TAES.Common;
+using Xunit;
+
+public class CommonTests : IDisposable
+{
+    readonly string _root = Path.Combine(Path.GetTempPath(), "tacommon" + Guid.NewGuid().ToString("N"));
+    readonly ConfigurationSettings _config = new ConfigurationSettings();
+
+    public CommonTests() { Directory.CreateDirectory(_root); }
+
+    public void Dispose()
+    {
+        File.Delete(Routines.GetSettingFilePath());
+        Directory.Delete(_root, true);
+    }
+
+    string Tree(string name)
+    {
+        string path = Path.Combine(_root, name);
+        Directory.CreateDirectory(Path.Combine(path, "Logs"));
+        File.WriteAllText(Path.Combine(path, "a.xml"), "a");
+        File.WriteAllText(Path.Combine(Path.Combine(path, "Logs"), "b.xml"), "b");
+        return path;
+    }
+
+    [Fact]
+    public void MovesTheTreeAndDeletesTheOldFolderAtTheNextStart()
+    {
+        ApplicationPathMethods.OldApplicationPath = Tree("old");
+        ApplicationPathMethods.NewApplicationPath = Path.Combine(_root, "new");
+        var methods = new ApplicationPathMethods();
+
+        Assert.Equal("", methods.ValidatePath());
+        Assert.Equal("", methods.CreateApplicationFolder(ApplicationPathMethods.NewApplicationPath));
+        Assert.Equal("", methods.CheckAccessOfApplicationPath());
+        Assert.Equal("", methods.TransferFiles());
+        Assert.Equal("", methods.VerifyTransferFiles());
+        Assert.Equal("", methods.UpdateSettingFile(true));
+        Assert.Equal("b", File.ReadAllText(Path.Combine(Path.Combine(_root, "new"), Path.Combine("Logs", "b.xml"))));
+
+        string file = Routines.GetSettingFilePath();
+        Assert.Equal(Path.Combine(_root, "new"), Routines.GetApplicationPath());
+        Assert.Equal(Path.Combine(_root, "old"), _config.GetConfigSetting(file, AAESConstants.ST_PREV_APP_PATH));
+        Assert.Equal("True", _config.GetConfigSetting(file, AAESConstants.ST_RESTATURING_APP_AGAIN));
+
+        ApplicationPathMethods.DeleteOldPath();
+        Assert.False(Directory.Exists(Path.Combine(_root, "old")));
+        Assert.True(Directory.Exists(Path.Combine(_root, "new")));
+        Assert.Equal(AAESConstants.VALUE_NA, _config.GetConfigSetting(file, AAESConstants.ST_PREV_APP_PATH));
+    }
+
+    [Fact]
+    public void ValidatePathRefusesEmptyAndExistingFolders()
+    {
+        var methods = new ApplicationPathMethods();
+        ApplicationPathMethods.NewApplicationPath = "";
+        Assert.Equal(AAESConstants.MsgEnterValidLocation, methods.ValidatePath());
+        ApplicationPathMethods.NewApplicationPath = _root;
+        Assert.StartsWith(AAESConstants.MsgAlreadyExistsXTryAnotherLocation, methods.ValidatePath());
+    }
+
+    [Fact]
+    public void VerifyTransferFilesReportsAMissingFile()
+    {
+        ApplicationPathMethods.OldApplicationPath = Tree("old");
+        ApplicationPathMethods.NewApplicationPath = Tree("new");
+        File.Delete(Path.Combine(Path.Combine(_root, "new"), Path.Combine("Logs", "b.xml")));
+        Assert.Equal(AAESConstants.MsgSomeFilesAreNotCopiedTryAgain, new ApplicationPathMethods().VerifyTransferFiles());
+    }
+
+    [Fact]
+    public void RollBackRemovesAHalfBuiltTarget()
+    {
+        ApplicationPathMethods.NewApplicationPath = Tree("new");
+        Assert.Equal("", new ApplicationPathMethods().RollBack());
+        Assert.False(Directory.Exists(ApplicationPathMethods.NewApplicationPath));
+    }
+
+    [Fact]
+    public void ConfigSettingIsSetThenReadAndAMissingKeyIsNull()
+    {
+        string file = Path.Combine(_root, "x.config");
+        _config.SetConfigSetting(file, new ConfigSection { Name = "Port", Value = "8080" });
+        _config.SetConfigSetting(file, new ConfigSection { Name = "Port", Value = "9090" });
+        Assert.Equal("9090", _config.GetConfigSetting(file, "Port"));
+        Assert.Null(_config.GetConfigSetting(file, "Host"));
+    }
+
+    [Fact]
+    public void LogEntryIsAppendedUnderTheApplicationPath()
+    {
+        _config.SetConfigSetting(Routines.GetSettingFilePath(), new ConfigSection { Name = AAESConstants.ST_CURR_APP_PATH, Value = _root });
+        ApplicationLog.Write(ApplicationLog.LogTypes.ERROR, ApplicationLog.Modules.CMS, "M", "first", null);
+        ApplicationLog.Write(ApplicationLog.LogTypes.exception, ApplicationLog.Modules.ta_server, "M", "second", new IOException("disk"));
+        string log = File.ReadAllText(Path.Combine(Path.Combine(_root, "Logs"), "ServerManager.log"));
+        Assert.Contains("first", log);
+        Assert.Contains("disk", log);
+    }
+}
