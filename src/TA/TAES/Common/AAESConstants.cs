@@ -51,7 +51,8 @@ namespace TA.TAES.Common
         public const string ST_CURR_APP_PATH = "CurrentApplicationPath";
         public const string ST_PREV_APP_PATH = "PreviousApplicationPath";
         public const string ST_RESTATURING_APP_AGAIN = "RestartingApplicationAgain";
-        public const string VALUE_NA = "NA";
+        // Empty, so DeleteOldPath's IsNullOrEmpty check skips a previous path already cleaned up.
+        public const string VALUE_NA = "";
 
         public static string AppPath { get; set; }
         public static bool IsMenuItemAlreadyOpened { get; set; }

@@ -9,7 +9,7 @@ namespace TA.TAES.Common
     public static class Routines
     {
         public const string TEXT_MSG_ERROR_SERVER_UPGRADE = "The application path could not be changed.";
-        public const string TEXT_MSG_SERVER_ROLLBACK = "The changes were rolled back. ";
+        public const string TEXT_MSG_SERVER_ROLLBACK = "The changes will be rolled back. Cause: ";
         public const string TEXT_MSG_SERVER_CLOSING_MSG = "The server closes in ";
         public const string TEXT_MSG_SERVER_CLOSING_MSG_1 = " seconds.";
         public const string TEXT_MSG_ERROR_UPDATING_CATALOG = "The repository catalog could not be updated.";
