@@ -262,9 +262,9 @@ MessageBox.Show(Application.Current.Resources["ResProblemAddFolder"].ToString(),
         private void contextMenuDeleteFolder_Click(Object sender, RoutedEventArgs e)
         {
             string selectedItem = Convert.ToString((objTaskWindow.treeviewTasks.SelectedItem as TreeViewItem).Tag);
-            // The prompt shows the path from "Teststeps" onward. IndexOf is case-sensitive, and if
-            // the text is absent it returns -1, which makes Substring throw.
-            MessageBoxResult answer = MessageBox.Show(String.Format(Application.Current.Resources["ResDeleteFolder"].ToString(), selectedItem.Substring(selectedItem.IndexOf(@"Teststeps"))), AAESConstants.TAServer, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
+            // The prompt shows the path from "TestSteps" onward, or the whole path when it has no
+            // such folder.
+            MessageBoxResult answer = MessageBox.Show(String.Format(Application.Current.Resources["ResDeleteFolder"].ToString(), selectedItem.Substring(Math.Max(0, selectedItem.IndexOf(@"TestSteps")))), AAESConstants.TAServer, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
             if (answer == MessageBoxResult.Yes)
             {
                 this.DeleteFolder(selectedItem);
