@@ -37,6 +37,49 @@ namespace TA.Server
         private Microsoft.Win32.OpenFileDialog _openFileDialog;
         #endregion
 
+        #region Constructor
+        /// <summary>
+        /// Splash, licence (trial) check, repository folders, then the services and timers, the tray and the
+        /// start-up arguments.
+        /// </summary>
+        public MainWindow()
+        {
+            InitializeComponent();
+            // FindWindow looks the running instance up by this title.
+            Title = AAESConstants.TAServer;
+            ShowSplashScreen();
+            if (!IsLockerEnded())
+                Environment.Exit(0);
+            ApplicationPathMethods.DeleteOldPath();
+            CheckServerFolder();
+            AAESConstants.IsLogsAvailable = System.IO.File.Exists(Routines.GetApplicationPath() + @"\Logs\" + AAESConstants.CMSTransLogFileName);
+            LoadLoadingPopup();
+            _license = new TAES.Common.AAESLicense();
+            _cmsBusiness = new TAES.CMS.BL.CMSBusiness();
+            _RMSBusiness = new TAES.RMS.BL.RMSBusiness();
+            _timer = new System.Windows.Threading.DispatcherTimer();
+            _reCheckTimer = new System.Windows.Threading.DispatcherTimer();
+            SetIcon();
+            SetSysTray();
+            // LoadServerDetails starts _timer, so its interval and handler are set first.
+            LoadTimer();
+            LoadServerDetails();
+            GetCMSDetailsNHandleClientConfigNLicenseMismatch();
+            HandleCommandLineArgs(Environment.GetCommandLineArgs().Skip(1).ToArray());
+            StartServerService();
+            LoadPopUpInfoWindow();
+            cntlRepProcessServer.ParentWindow = this;
+            cntlRecProcessedReq.ParentWindow = this;
+            cntlRecProcessedUser.ParentWindow = this;
+            cntlRepProcessServer.OnExitServer += new EventHandler(btnExitServer_Click);
+            cntlRepProcessServer.OnStopServer += new EventHandler(btnTroubleShoot_Click);
+            System.Windows.Threading.DispatcherTimer timerCheckForUpdate = new System.Windows.Threading.DispatcherTimer();
+            timerCheckForUpdate.Interval = TimeSpan.FromHours(24);
+            timerCheckForUpdate.Tick += new EventHandler(timerCheckForUpdate_Tick);
+            timerCheckForUpdate.Start();
+        }
+        #endregion
+
         #region Private Methods
         void _timer_Tick(object sender, EventArgs e)
         {

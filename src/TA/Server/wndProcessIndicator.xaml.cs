@@ -59,6 +59,14 @@ namespace TA.Server
 
         #endregion
 
+        public wndProcessIndicator()
+        {
+            InitializeComponent();
+            _ApplicationPathMethod = new ApplicationPathMethods();
+            // Seconds of the closing countdown shown after the move.
+            _SecondsCounter = 5;
+            ContentRendered += new EventHandler(wndProcessIndicator_Loaded);
+        }
 
         #region Events
         /// <summary>
@@ -145,8 +153,7 @@ namespace TA.Server
 
         void timer_Tick(object sender, EventArgs e)
         {
-            // _SecondsCounter is never assigned in the code shown, so it starts at 0 and the first
-            // tick already reaches the exit branch.
+            // The constructor sets _SecondsCounter, so the exit branch is reached after that many ticks.
             _SecondsCounter--;
             if (_SecondsCounter <= 0)
             {

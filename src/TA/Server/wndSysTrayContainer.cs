@@ -25,6 +25,19 @@ namespace TA.Server
         string RegistryKey = @"SOFTWARE\TAS";
         AAESLicense License;
 
+        public wndSysTrayContainer()
+        {
+            CMS = new CMSBusiness();
+            License = new AAESLicense();
+            InitializeComponent();
+            InitializeTrayIcon();
+            txtAppTitle.Text = AAESConstants.TAServer;
+            txtRegisteredTo.Text = "Registered to: " + (License.IsTrialVersion ? "Trial" : License.LicenseOwner);
+            txtPort.Text = CMS.GetConfigSetting(RegistryKey, "Port");
+            // The same form that ValidateData compares, so OK without a browse flags no path change.
+            txtApplicationPath.Text = Routines.GetApplicationPath();
+        }
+
         /// <summary>
         /// Initializes the window icon.
         /// </summary>
