@@ -75,7 +75,7 @@ namespace TA.Server
             // The counts and port are read once here. Later refreshes happen only after the
             // dialogs close.
             this.txtTotalFiles.Text = objBLRms.GetTotalFilesInRms().ToString();
-            this.txtPort.Text = objBLCMS.GetConfigSetting(Routines.GetApplicationPath() + @"taserver.exe.config", "PORT");
+            this.txtPort.Text = objBLCMS.GetConfigSetting(Routines.GetApplicationPath() + @"\TA.TAES.Server.exe.config", "Port");
         }
 
         #endregion
@@ -91,7 +91,7 @@ namespace TA.Server
                 {
                     // The port is read again after the settings window closes, because the setting
                     // may have changed.
-                    this.txtPort.Text = objBLCMS.GetConfigSetting(Routines.GetApplicationPath() + @"taserver.exe.config", "PORT");
+                    this.txtPort.Text = objBLCMS.GetConfigSetting(Routines.GetApplicationPath() + @"\TA.TAES.Server.exe.config", "Port");
                 };
                 server.grdAboutAAE.Visibility = Visibility.Hidden;
                 server.grdSetting.Visibility = Visibility.Visible;

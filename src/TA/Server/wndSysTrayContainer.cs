@@ -22,7 +22,7 @@ namespace TA.Server
     public partial class wndSysTrayContainer : Window
     {
         CMSBusiness CMS;
-        string RegistryKey = @"SOFTWARE\TAS";
+        string RegistryKey = Routines.GetApplicationPath() + @"\TA.TAES.Server.exe.config";
         AAESLicense License;
 
         public wndSysTrayContainer()
@@ -134,7 +134,7 @@ namespace TA.Server
             // The service is only stopped and restarted when the entered port differs from the
             // stored one. The comparison is an exact string match, so "080" against a stored "80"
             // counts as a change.
-            if (!CMS.GetConfigSetting(RegistryKey, "Port").Equals(txtPort.Text))
+            if (!txtPort.Text.Equals(CMS.GetConfigSetting(RegistryKey, "Port")))
             {
                 // If no installed service matches TASServiceName, nothing is saved and the window
                 // closes, because the new port could not take effect without that service.
@@ -333,7 +333,7 @@ namespace TA.Server
         {
             // Enables Apply only when the text differs from the stored port. Typing the original
             // value back does not disable it again.
-            if (!CMS.GetConfigSetting(RegistryKey, "Port").Equals(txtPort.Text))
+            if (!txtPort.Text.Equals(CMS.GetConfigSetting(RegistryKey, "Port")))
                 btnApply.IsEnabled = true;
         }
 
