@@ -99,7 +99,7 @@ namespace TA.Server
             {
                 TA.Server.Windows.wndTryIt windndTryIst = new TA.Server.Windows.wndTryIt();
                 windndTryIst.ShowDialog();
-                if (windndTryIst.DialogResult == false) return false;
+                if (windndTryIst.DialogResult != true) return false;
             }
             return true;
         }

@@ -184,7 +184,10 @@ namespace TA.Server
             // The UI loop in the Loaded handler watches this flag, and Run's return value is
             // ignored. The outcome travels only through _ErrorMessage.
             _IsLoadCompleted = false;
-            Run();
+            // An exception (e.g. from the service manager or WMI) is reported like a failed step, so the
+            // UI loop ends and the rollback runs.
+            try { Run(); }
+            catch (Exception ex) { _ErrorMessage = ex.Message; }
             _IsLoadCompleted = true;
 
         }
@@ -244,6 +247,8 @@ namespace TA.Server
                 _ErrorMessage = StopStartService();
             else
                 _ErrorMessage = string.Empty;
+            if (!string.IsNullOrEmpty(_ErrorMessage))
+                return _ErrorMessage;
 
             DispatcherHelper.DoEvents();
 
