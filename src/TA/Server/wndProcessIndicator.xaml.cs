@@ -59,6 +59,14 @@ namespace TA.Server
 
         #endregion
 
+        public wndProcessIndicator()
+        {
+            InitializeComponent();
+            _ApplicationPathMethod = new ApplicationPathMethods();
+            // Seconds of the closing countdown shown after the move.
+            _SecondsCounter = 5;
+            ContentRendered += new EventHandler(wndProcessIndicator_Loaded);
+        }
 
         #region Events
         /// <summary>
@@ -145,8 +153,7 @@ namespace TA.Server
 
         void timer_Tick(object sender, EventArgs e)
         {
-            // _SecondsCounter is never assigned in the code shown, so it starts at 0 and the first
-            // tick already reaches the exit branch.
+            // The constructor sets _SecondsCounter, so the exit branch is reached after that many ticks.
             _SecondsCounter--;
             if (_SecondsCounter <= 0)
             {
@@ -177,7 +184,10 @@ namespace TA.Server
             // The UI loop in the Loaded handler watches this flag, and Run's return value is
             // ignored. The outcome travels only through _ErrorMessage.
             _IsLoadCompleted = false;
-            Run();
+            // An exception (e.g. from the service manager or WMI) is reported like a failed step, so the
+            // UI loop ends and the rollback runs.
+            try { Run(); }
+            catch (Exception ex) { _ErrorMessage = ex.Message; }
             _IsLoadCompleted = true;
 
         }
@@ -237,6 +247,8 @@ namespace TA.Server
                 _ErrorMessage = StopStartService();
             else
                 _ErrorMessage = string.Empty;
+            if (!string.IsNullOrEmpty(_ErrorMessage))
+                return _ErrorMessage;
 
             DispatcherHelper.DoEvents();
 

@@ -22,8 +22,21 @@ namespace TA.Server
     public partial class wndSysTrayContainer : Window
     {
         CMSBusiness CMS;
-        string RegistryKey = @"SOFTWARE\TAS";
+        string RegistryKey = Routines.GetApplicationPath() + @"\TA.TAES.Server.exe.config";
         AAESLicense License;
+
+        public wndSysTrayContainer()
+        {
+            CMS = new CMSBusiness();
+            License = new AAESLicense();
+            InitializeComponent();
+            InitializeTrayIcon();
+            txtAppTitle.Text = AAESConstants.TAServer;
+            txtRegisteredTo.Text = "Registered to: " + (License.IsTrialVersion ? "Trial" : License.LicenseOwner);
+            txtPort.Text = CMS.GetConfigSetting(RegistryKey, "Port");
+            // The same form that ValidateData compares, so OK without a browse flags no path change.
+            txtApplicationPath.Text = Routines.GetApplicationPath();
+        }
 
         /// <summary>
         /// Initializes the window icon.
@@ -121,7 +134,7 @@ namespace TA.Server
             // The service is only stopped and restarted when the entered port differs from the
             // stored one. The comparison is an exact string match, so "080" against a stored "80"
             // counts as a change.
-            if (!CMS.GetConfigSetting(RegistryKey, "Port").Equals(txtPort.Text))
+            if (!txtPort.Text.Equals(CMS.GetConfigSetting(RegistryKey, "Port")))
             {
                 // If no installed service matches TASServiceName, nothing is saved and the window
                 // closes, because the new port could not take effect without that service.
@@ -320,7 +333,7 @@ namespace TA.Server
         {
             // Enables Apply only when the text differs from the stored port. Typing the original
             // value back does not disable it again.
-            if (!CMS.GetConfigSetting(RegistryKey, "Port").Equals(txtPort.Text))
+            if (!txtPort.Text.Equals(CMS.GetConfigSetting(RegistryKey, "Port")))
                 btnApply.IsEnabled = true;
         }
 
