@@ -58,9 +58,9 @@ namespace TA.Server.Classes
 
                 // SelectedColumns must hold "names~captions", both comma lists of equal length,
                 // e.g. "Id,UserName~No,User"; without a '~' the [1] index throws and the table
-                // comes back unchanged.
-                String[] Columns = FilterOptions.SelectedColumns.Split('~')[0].Split(',');
-                String[] ColumnsCaption = FilterOptions.SelectedColumns.Split('~')[1].Split(',');
+                // comes back unchanged. Unset, every child element of an entry becomes a column.
+                String[] Columns = FilterOptions.SelectedColumns == null ? selectedNodes.SelectMany(x => x.Elements()).Select(x => x.Name.ToString()).Distinct().ToArray() : FilterOptions.SelectedColumns.Split('~')[0].Split(',');
+                String[] ColumnsCaption = FilterOptions.SelectedColumns == null ? Columns : FilterOptions.SelectedColumns.Split('~')[1].Split(',');
 
                 dt = GetSelectedData(selectedNodes, dt, Columns, ColumnsCaption, "FileExtension");
 
@@ -87,23 +87,21 @@ namespace TA.Server.Classes
             try
             {
                 //Apply Filter for Shared Rec
-                if (FilterOptions.SharedRecList.Count > 0)
+                if (FilterOptions.SharedRecList != null)
                 {
                     // An empty SharedRecList rejects every entry; otherwise PartyID must equal one
                     // of the dictionary values, and the keys are ignored.
                     if (!FilterOptions.SharedRecList.Any(pair => pair.Value.Equals(ele.Element("PartyID").Value)))
                         return false;
                 }
-                else
-                    return false;
                 //Apply Filter for UserName
-                if (!FilterOptions.UserName.Equals("All"))
+                if (FilterOptions.UserName != null && !FilterOptions.UserName.Equals("All"))
                 {
                     if (!ele.Element("UserName").Value.Equals(FilterOptions.UserName))
                         return false;
                 }
                 //Apply Filter for Status
-                if (!FilterOptions.Status.Equals("All"))
+                if (FilterOptions.Status != null && !FilterOptions.Status.Equals("All"))
                 {
                     // A filter of Successed also keeps SuccessedWithWarning entries; every other
                     // status must match exactly.
@@ -139,6 +137,14 @@ namespace TA.Server.Classes
                         return false;
                 }
 
+                //Apply Filter for attributes: each key names a child element that must hold the value
+                if (FilterOptions.FilterAttributes != null && FilterOptions.FilterAttributes.Any(pair => (string)ele.Element(pair.Key) != pair.Value))
+                    return false;
+                //Apply Filter for the range in days, hours and minutes back from now; all "0" (or unset) is no limit
+                TimeSpan range = new TimeSpan(Convert.ToInt32(FilterOptions.DateRangeCode), Convert.ToInt32(FilterOptions.HourRangeCode), Convert.ToInt32(FilterOptions.MinuteRangeCode), 0);
+                if (range > TimeSpan.Zero && DateTime.Parse(ele.Element("PhotoTimestampInUtc").Value, CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal) < DateTime.UtcNow - range)
+                    return false;
+
                 return true;
 
 
@@ -154,7 +160,7 @@ namespace TA.Server.Classes
 
         /// <summary>
         /// When dt is null the columns are built from Columns; a passed table is filled as it
-        /// stands and must already hold SortDate, Time and FileExtension.
+        /// stands.
         /// </summary>
         private DataTable GetSelectedData(IEnumerable<XElement> selectedNodes, DataTable dt, String[] Columns, String[] ColumnsCaption, String InclsionType)
         {
@@ -181,11 +187,10 @@ namespace TA.Server.Classes
                     for (int len = 0; len < Columns.Length; len++)
                     {
                         DataColumn column = null;
-                        if (Columns[len].Equals(InclsionType))
+                        if (Columns[len].Equals("Id"))
                         {
-                            // The column named by InclsionType becomes the auto-incremented "id"
-                            // column, so no column is created under that name.
-                            column = new DataColumn("id", System.Type.GetType("System.Int32"));
+                            // The "Id" column is the auto-incremented row number.
+                            column = new DataColumn(Columns[len], System.Type.GetType("System.Int32"));
                             column.Caption = ColumnsCaption[len];
                             column.AutoIncrement = true;
                             column.AutoIncrementSeed = 1;
@@ -220,11 +225,11 @@ namespace TA.Server.Classes
                     DataRow dr = returntable.NewRow();
                     foreach (XElement tableColumn in ele.Descendants())
                     {
-                        if (tableColumn.Name.ToString().Equals("Date"))
+                        if (tableColumn.Name.ToString().Equals("Date") && returntable.Columns.Contains("SortDate"))
                         {
-                            // Each Date element fills both SortDate (day only, used for ordering)
-                            // and Time (full timestamp); both columns must exist or the row
-                            // throws.
+                            // With a SortDate column, each Date element fills both SortDate (day
+                            // only, used for ordering) and Time (full timestamp), which must exist
+                            // too or the row throws.
                             dr["SortDate"] = Convert.ToDateTime(tableColumn.Value).Date;
                             dr["Time"] = Convert.ToDateTime(tableColumn.Value);
 
@@ -238,11 +243,12 @@ namespace TA.Server.Classes
                         }
                     }
                     // Rows with .tmp, .bak, .aud or .d extensions are kept only when InclusionType
-                    // starts with InclsionType; otherwise the row is discarded.
-                    if (Routines.GetExtension(Convert.ToString(dr["FileExtension"])).ToLower() != ".tmp"
+                    // starts with InclsionType; otherwise the row is discarded. A table without
+                    // FileExtension keeps every row.
+                    if (!returntable.Columns.Contains("FileExtension") || (Routines.GetExtension(Convert.ToString(dr["FileExtension"])).ToLower() != ".tmp"
                         && Routines.GetExtension(Convert.ToString(dr["FileExtension"])).ToLower() != ".bak"
                         && Routines.GetExtension(Convert.ToString(dr["FileExtension"])).ToLower() != ".aud"
-                        && Routines.GetExtension(Convert.ToString(dr["FileExtension"])).ToLower() != ".d")
+                        && Routines.GetExtension(Convert.ToString(dr["FileExtension"])).ToLower() != ".d"))
                         returntable.Rows.Add(dr);
                     else if (Convert.ToString(dr["InclusionType"]).ToLower().IndexOf(InclsionType.ToLower()) == 0)
                     {
@@ -257,7 +263,7 @@ namespace TA.Server.Classes
 
                 DataView view = new DataView(returntable);
                 DataTable ResultTable = new DataTable();
-                view.Sort = "SortDate DESC";
+                if (returntable.Columns.Contains("SortDate")) view.Sort = "SortDate DESC";
                 if (returntable.Rows.Count > 0)
                 {
                     // CopyToDataTable throws on an empty sequence, which is why this only runs
@@ -268,9 +274,8 @@ namespace TA.Server.Classes
                     foreach (DataRow row in ResultTable.Rows)
                     {
                         // Ids are renumbered 1..n after sorting, so Id is the display position and
-                        // not the auto-increment value; "Id" matches "id" because DataTable column
-                        // lookup ignores case.
-                        row["Id"] = i;
+                        // not the auto-increment value.
+                        if (ResultTable.Columns.Contains("Id")) row["Id"] = i;
                         i++;
                     }
 
