@@ -114,6 +114,7 @@ namespace TA.Server
                 }
                 else
                 {
+                    TotalRequest = 0;
                     TxbNone.Visibility = Visibility.Visible;
                     DGResult.Visibility = Visibility.Collapsed;
                 }
