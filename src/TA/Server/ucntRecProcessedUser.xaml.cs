@@ -115,7 +115,7 @@ namespace TA.Server
                     };
 
                     //Get the Transactions List which can be viewed as grid
-                    string _filePath = Routines.GetApplicationPath() + @"Logs\" + AAESConstants.CMSTransLogFileName;
+                    string _filePath = Routines.GetApplicationPath() + @"\Logs\" + AAESConstants.CMSTransLogFileName;
                     DataTable _dt = null;
                     // Starts from a null table, so the result of LoadLogEntries is the only source
                     // of rows.
