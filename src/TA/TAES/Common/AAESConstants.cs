@@ -21,7 +21,7 @@ namespace TA.TAES.Common
         public const string SERVERADMIN = "ServerAdmin";
         public const string RMSTransLogFileName = "RMSTransLog.xml";
         public const string CMSTransLogFileName = "CMSTransLog.xml";
-        public const int CMSTransLog = 0;
+        public const int CMSTransLog = -1;
         public const int TOP_RECENT_THREE = 3;
         public const string TotalLicencesUsedAre = " licences used out of ";
         public const string TotalLicensesLeftAre = "No licences left";
