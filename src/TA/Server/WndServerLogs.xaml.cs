@@ -13,7 +13,7 @@ namespace TA.Server.Windows
 
         /// <summary>
         /// AAESConstants.CMSTransLog opens the user-activity log; any other value is the request count
-        /// of the repository log (its "View all" link shows only while requests exist).
+        /// of the repository log.
         /// </summary>
         public WndServerLogs(int totalRequest)
         {
