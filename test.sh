@@ -5,7 +5,7 @@ cd "$(dirname "$0")"
 dotnet build TA.slnx -c Release -nologo -v quiet
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/bin/Release/net48/TA.TAES.Common.Tests.dll -noappdomain | tee /tmp/ta-tests.log
+MONO_IOMAP=all xvfb-run -a mono "$runner" tests/bin/Release/net48/TA.TAES.Common.Tests.dll | tee /tmp/ta-tests.log
 rc=${PIPESTATUS[0]}
 set -e
 line=$(grep -E "^=== TEST EXECUTION SUMMARY ===" -A3 /tmp/ta-tests.log | grep -oE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
