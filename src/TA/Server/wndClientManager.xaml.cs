@@ -120,10 +120,10 @@ namespace TA.Server
                 {
                     // For a new client the name must not exist yet; a non-null lookup result means
                     // a duplicate and the save stops.
-                    thisclient = cmsBusiness.GetSpecificClient(TxtUserName.Text).Value;
+                    thisclient = cmsBusiness.GetSpecificClient(rdoAd.IsChecked == true ? txtSelectUser.Text : TxtUserName.Text).Value;
                     if (thisclient != null)
                     {
-                        MessageBox.Show(String.Format(ProcessMemoryAccess.LoadConfigString(18032), TxtUserName.Text), AAESConstants.TAServer, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        MessageBox.Show(String.Format(ProcessMemoryAccess.LoadConfigString(18032), thisclient.UserName), AAESConstants.TAServer, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         return;
                     }
 
@@ -755,7 +755,7 @@ namespace TA.Server
                 }
                 else if (rdoAd.IsChecked == true)
                 {
-                    if (Routines.IsNullOrWhiteSpace(txtADUsername.Text.Trim()))
+                    if (Routines.IsNullOrWhiteSpace(txtSelectUser.Text.Trim()))
                     {
                         MessageBox.Show(ProcessMemoryAccess.LoadConfigString(19578), AAESConstants.TAServer, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         btnADBrowse.Focus();
