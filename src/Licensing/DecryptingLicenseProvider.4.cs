@@ -40,7 +40,7 @@ namespace Licensing
 		/// A minimal License that keeps the owner and key it was created with and returns the key
 		/// unchanged from LicenseKey; it holds nothing to release, so Dispose is empty.
 		/// </summary>
-		private class EvaluationLicense : License
+		private class EvaluationLicense : System.ComponentModel.License
 		{
 			private object owner;
 			private string key;
@@ -72,7 +72,7 @@ namespace Licensing
 			private const int KeyFormatV2 = 2;
 
 			// Member variables
-			private static byte[] DigestInfoHeader;
+			private static byte[] ePcTritH7;
 			private static byte[] Sha1DigestInfoHeader;
 
 			/// <summary>

@@ -729,7 +729,7 @@ namespace Licensing
             string result;
             // The lock serialises builds that go through ConfigLock(). One MD5 instance is reused
             // for every hash inside it.
-            lock (DecryptingLicenseProvider.ConfigLock())
+            lock (DecryptingLicenseProvider.ConfigLock)
             {
                 string text = "";
                 MD5 md = new MD5CryptoServiceProvider();
