@@ -16,7 +16,14 @@ namespace TA.TAES.Common
 
         public AAESLicense()
         {
-            Bootstrap.LicenseInitializer.SLV0fFIsptsZtjvFft17();
+            try
+            {
+                Bootstrap.LicenseInitializer.SLV0fFIsptsZtjvFft17();
+            }
+            catch (System.ArgumentException)
+            {
+                // The check's type token did not resolve in this module: no licence was verified, the state stays evaluation.
+            }
             License license = EvaluationMonitor.Instance().GetLicenseData();
             IsTrialVersion = license.ejvv8KhyD() != LicenseStatus.Licensed;
             IsEvaluationExpired = license.ejvv8KhyD() == LicenseStatus.EvaluationExpired;
