@@ -14,13 +14,13 @@ namespace TA.Server
     public partial class App : Application, ISingleInstanceApp
     {
         /// <summary>
-        /// Runs the licence check before any window, then one instance per user; a later instance hands its
+        /// Runs the licence check (through AAESLicense, which runs the runtime's initializer) before any window, then one instance per user; a later instance hands its
         /// command line to the running one and ends.
         /// </summary>
         [System.STAThread]
         public static void Main()
         {
-            Bootstrap.LicenseInitializer.SLV0fFIsptsZtjvFft17();
+            new AAESLicense();
             if (SingleInstance<App>.InitializeAsFirstInstance(AAESConstants.TAServer))
             {
                 App application = new App();

@@ -32,7 +32,7 @@ namespace TA.Server
             InitializeComponent();
             InitializeTrayIcon();
             txtAppTitle.Text = AAESConstants.TAServer;
-            txtRegisteredTo.Text = "Registered to: " + (License.IsTrialVersion ? "Trial" : License.LicenseOwner);
+            txtRegisteredTo.Text = "Registered to: " + (License.IsTrialVersion ? "Trial" : License.Owner);
             txtPort.Text = CMS.GetConfigSetting(RegistryKey, "Port");
             // The same form that ValidateData compares, so OK without a browse flags no path change.
             txtApplicationPath.Text = Routines.GetApplicationPath();
