@@ -38,4 +38,14 @@ public class LicensingTests
         for (int i = 0; i < 5; i++) Assert.Equal(first.NextUInt(), second.NextUInt());
         Assert.ThrowsAny<Exception>(() => first.NextScaledInt(-1));
     }
+
+    [Fact]
+    public void HardwareKeyRepeatsAndDisabledSectionsFollowEarlierOnes()
+    {
+        string off = DecryptingLicenseProvider.ComputeHardwareKey(false, false, false, false, false, false);
+        Assert.Equal(off, DecryptingLicenseProvider.ComputeHardwareKey(false, false, false, false, false, false));
+        string domain = DecryptingLicenseProvider.ComputeHardwareKey(false, false, false, false, true, false);
+        string offFirst = ProcessMemory.ProcessMemoryAccess.LoadConfigString(26448);
+        Assert.False(domain.EndsWith(off.Substring(offFirst.Length)));
+    }
 }
