@@ -41,10 +41,17 @@ namespace ResourceLookup
 {
     internal static class FieldHandles
     {
-        // Resolves a metadata token of this module.
+        // Resolves a metadata token of this module; a token that names no type here gives an empty handle (a null type).
         internal static RuntimeTypeHandle e53w34m968awCm9P85taUZe(int token)
         {
-            return typeof(FieldHandles).Module.ResolveType(token).TypeHandle;
+            try
+            {
+                return typeof(FieldHandles).Module.ResolveType(token).TypeHandle;
+            }
+            catch (ArgumentException)
+            {
+                return default(RuntimeTypeHandle);
+            }
         }
     }
 }

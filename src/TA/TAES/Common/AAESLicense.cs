@@ -16,14 +16,7 @@ namespace TA.TAES.Common
 
         public AAESLicense()
         {
-            try
-            {
-                Bootstrap.LicenseInitializer.SLV0fFIsptsZtjvFft17();
-            }
-            catch (System.ArgumentException)
-            {
-                // The check's type token did not resolve in this module: no licence was verified, the state stays evaluation.
-            }
+            Bootstrap.LicenseInitializer.SLV0fFIsptsZtjvFft17();
             License license = EvaluationMonitor.Instance().GetLicenseData();
             IsTrialVersion = license.ejvv8KhyD() != LicenseStatus.Licensed;
             IsEvaluationExpired = license.ejvv8KhyD() == LicenseStatus.EvaluationExpired;
