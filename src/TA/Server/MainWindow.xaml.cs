@@ -52,7 +52,6 @@ namespace TA.Server
                 Environment.Exit(0);
             ApplicationPathMethods.DeleteOldPath();
             CheckServerFolder();
-            AAESConstants.IsLogsAvailable = System.IO.File.Exists(Routines.GetApplicationPath() + @"\Logs\" + AAESConstants.CMSTransLogFileName);
             LoadLoadingPopup();
             _license = new TAES.Common.AAESLicense();
             _cmsBusiness = new TAES.CMS.BL.CMSBusiness();
@@ -61,10 +60,11 @@ namespace TA.Server
             _reCheckTimer = new System.Windows.Threading.DispatcherTimer();
             SetIcon();
             SetSysTray();
+            // Reading the clients sets TotalLicenseUsed, which LoadServerDetails shows.
+            GetCMSDetailsNHandleClientConfigNLicenseMismatch();
             // LoadServerDetails starts _timer, so its interval and handler are set first.
             LoadTimer();
             LoadServerDetails();
-            GetCMSDetailsNHandleClientConfigNLicenseMismatch();
             HandleCommandLineArgs(Environment.GetCommandLineArgs().Skip(1).ToArray());
             StartServerService();
             LoadPopUpInfoWindow();

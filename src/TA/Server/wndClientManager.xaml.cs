@@ -529,7 +529,7 @@ namespace TA.Server
             {
 
                
-                IconBitmapDecoder ibd = new IconBitmapDecoder(new Uri("/Resources/ClientMgrIcon.ico",
+                IconBitmapDecoder ibd = new IconBitmapDecoder(new Uri("pack://application:,,,/Resources/ClientMgrIcon.ico",
 
         UriKind.RelativeOrAbsolute), BitmapCreateOptions.None, BitmapCacheOption.Default);
 

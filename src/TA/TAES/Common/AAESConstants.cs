@@ -57,7 +57,7 @@ namespace TA.TAES.Common
         public static string AppPath { get; set; }
         public static bool IsMenuItemAlreadyOpened { get; set; }
         public static bool IsBusy { get; set; }
-        public static bool IsLogsAvailable { get; set; }
+        public static bool IsLogsAvailable { get { return File.Exists(Routines.GetApplicationPath() + @"\Logs\" + CMSTransLogFileName); } }
         public static int TotalLicenseUsed { get; set; }
         public static int DevLicenseUsed { get; set; }
 
