@@ -59,6 +59,8 @@ public class CommonTests : IDisposable
         Assert.Equal(AAESConstants.MsgEnterValidLocation, methods.ValidatePath());
         ApplicationPathMethods.NewApplicationPath = _root;
         Assert.StartsWith(AAESConstants.MsgAlreadyExistsXTryAnotherLocation, methods.ValidatePath());
+        ApplicationPathMethods.NewApplicationPath = Path.GetPathRoot(_root);
+        Assert.NotEqual("", methods.ValidatePath());
     }
 
     [Fact]
@@ -71,11 +73,30 @@ public class CommonTests : IDisposable
     }
 
     [Fact]
-    public void RollBackRemovesAHalfBuiltTarget()
+    public void TransferFilesReportsAFileInASubfolderThatFailsToCopy()
     {
-        ApplicationPathMethods.NewApplicationPath = Tree("new");
-        Assert.Equal("", new ApplicationPathMethods().RollBack());
+        ApplicationPathMethods.OldApplicationPath = Tree("old");
+        ApplicationPathMethods.NewApplicationPath = Path.Combine(_root, "new");
+        Directory.CreateDirectory(Path.Combine(ApplicationPathMethods.NewApplicationPath, "Logs"));
+        File.WriteAllText(Path.Combine(Path.Combine(ApplicationPathMethods.NewApplicationPath, "Logs"), "b.xml"), "kept");
+        Assert.NotEqual("", new ApplicationPathMethods().TransferFiles());
+    }
+
+    [Fact]
+    public void RollBackRemovesTheTargetItCreatedAndKeepsAnExistingOne()
+    {
+        var methods = new ApplicationPathMethods();
+        ApplicationPathMethods.NewApplicationPath = Path.Combine(_root, "new");
+        Assert.Equal("", methods.CreateApplicationFolder(ApplicationPathMethods.NewApplicationPath));
+        File.WriteAllText(Path.Combine(ApplicationPathMethods.NewApplicationPath, "a.xml"), "a");
+        Assert.Equal("", methods.RollBack());
         Assert.False(Directory.Exists(ApplicationPathMethods.NewApplicationPath));
+
+        methods = new ApplicationPathMethods();
+        ApplicationPathMethods.NewApplicationPath = Tree("existing");
+        Assert.Equal("", methods.CreateApplicationFolder(ApplicationPathMethods.NewApplicationPath));
+        Assert.Equal("", methods.RollBack());
+        Assert.True(File.Exists(Path.Combine(ApplicationPathMethods.NewApplicationPath, "a.xml")));
     }
 
     [Fact]

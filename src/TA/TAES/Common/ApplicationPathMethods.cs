@@ -5,7 +5,7 @@
  * CheckAccessOfApplicationPath prepare and probe it, and CloseApplications stops the running
  * server. TransferFiles and VerifyTransferFiles copy and check the tree, and UpdateSettingFile
  * records both paths and a restart flag in the settings file. RollBack removes a half-built
- * target, and DeleteOldPath, run on a later start, deletes the previous folder that the settings
+ * target that CreateApplicationFolder made, and DeleteOldPath, run on a later start, deletes the previous folder that the settings
  * file names.
  */
 using System;
@@ -19,8 +19,8 @@ using System.Windows;
 namespace TA.TAES.Common
 {
     /// <summary>
-    /// Holds no instance state; every step reads the static fields below, so all instances act on
-    /// the same move.
+    /// Every step reads the static fields below, so all instances act on the same move; an
+    /// instance only remembers whether its CreateApplicationFolder made the folder, for RollBack.
     /// </summary>
     public class ApplicationPathMethods
     {
@@ -39,6 +39,8 @@ namespace TA.TAES.Common
         /// even after UpdateSettingFile records a new current path.
         /// </summary>
         public static string OldApplicationPath = Routines.GetApplicationPath();
+
+        bool _isApplicationFolderCreated;
         #endregion
 
         #region Public Methods
@@ -62,8 +64,9 @@ namespace TA.TAES.Common
                 return AAESConstants.MsgEnterValidLocation;
 
             // Only the parent part is tested: for "E:\Server" GetDirectoryName gives "E:\", and if
-            // that contains the drive-letter constant the location is refused.
-            if (Path.GetDirectoryName(NewApplicationPath).Contains(AAESConstants.LOCAL_DRIVE_LETTER))
+            // that contains the drive-letter constant the location is refused. A drive root has no
+            // parent, so the root itself is tested.
+            if ((Path.GetDirectoryName(NewApplicationPath) ?? NewApplicationPath).Contains(AAESConstants.LOCAL_DRIVE_LETTER))
             {
                 return AAESConstants.MsgSetNonSystemDriveX + Environment.NewLine + AAESConstants.MsgTryDeferentDrive;
             }
@@ -86,8 +89,9 @@ namespace TA.TAES.Common
             try
             {
                 // An existing folder is left as it is, so calling this twice gives the same
-                // result.
-                if (!Directory.Exists(applicationPath))
+                // result, and RollBack leaves it in place.
+                _isApplicationFolderCreated = !Directory.Exists(applicationPath);
+                if (_isApplicationFolderCreated)
                     Directory.CreateDirectory(applicationPath);
             }
             catch (UnauthorizedAccessException)
@@ -240,8 +244,8 @@ namespace TA.TAES.Common
                 if (NewApplicationPath.Equals(Routines.GetApplicationPath()))
                     return string.Empty;
 
-                //Delete All the Contents of new Application Path Folder
-                if (Directory.Exists(NewApplicationPath))
+                //Delete All the Contents of new Application Path Folder, only when this move created it
+                if (_isApplicationFolderCreated && Directory.Exists(NewApplicationPath))
                     Directory.Delete(NewApplicationPath, true);
 
                 return string.Empty;
@@ -267,8 +271,8 @@ namespace TA.TAES.Common
             #region Transfer All Files
 
             // Files at this level are copied before the subfolders are recursed into; an exception
-            // stops the copy and its message is returned, leaving a partial tree that RollBack can
-            // remove.
+            // here or in a subfolder stops the copy and its message is returned, leaving a partial
+            // tree that RollBack can remove.
             try
             {
                 //If Destination Folder is NOT Exists, then it Creates a New One.
@@ -303,8 +307,10 @@ namespace TA.TAES.Common
                     //Build the Destination Folder Path
                     string destDir = Path.Combine(destinationPath, name);
 
-                    //Copy the Folder from Source to Destination Folder
-                    CopyDirectory(_folder, destDir);
+                    //Copy the Folder from Source to Destination Folder; a failure in it ends the copy
+                    string _result = CopyDirectory(_folder, destDir);
+                    if (!string.IsNullOrEmpty(_result))
+                        return _result;
 
                     // Pumps the Windows Forms message queue after each subfolder, so a window on
                     // the calling thread can repaint during a long copy.
