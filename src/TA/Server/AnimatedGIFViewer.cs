@@ -33,10 +33,10 @@ namespace TA.Server
         /// </summary>
         Timer _frameTimer;
         /// <summary>
-        /// Set while a tick waits on the UI thread; a tick arriving meanwhile returns at once, so
-        /// slow rendering drops ticks instead of queuing them.
+        /// 1 from a tick until its frame is rendered on the UI thread; a tick arriving meanwhile
+        /// returns at once, so slow rendering drops ticks instead of queuing them.
         /// </summary>
-        bool _frameUpdating;
+        int _frameUpdating;
         /// <summary>
         /// Index of the frame shown on the next tick; reset to 0 for each new source.
         /// </summary>
@@ -86,12 +86,12 @@ namespace TA.Server
         #region Constructor
 
         /// <summary>
-        /// Default constructor. Stops the animation when the control is unloaded.
+        /// Default constructor. Stops the animation when the control is unloaded, and starts it
+        /// again when the control is loaded again.
         /// </summary>
         public AnimatedGIFViewer()
         {
-            // A timer is started only by a GIFSource change, not by loading, so only unloading
-            // needs handling here.
+            Loaded += AnimatedGIFViewer_Loaded;
             Unloaded += AnimatedGIFViewer_Unloaded;
         }
 
@@ -137,19 +137,15 @@ namespace TA.Server
         /// <param name="state">Unused callback state object.</param>
         void FrameUpdating(object state)
         {
-            //Fast double-checked lock for whether an update is already - updating;
-            //since we don't have multiple writers, this is safe
-            if (_frameUpdating == true) return;
+            //Check and set the updating flag in one step, so overlapping ticks on other
+            //pool threads return at once
+            if (Interlocked.CompareExchange(ref _frameUpdating, 1, 0) == 1) return;
 
-            //Set the updating flag to true to keep the code above from re-entering
-            _frameUpdating = true;
-
-            //Call the core updating code within the dispatcher
-            Dispatcher.Invoke(DispatcherPriority.Normal, 
+            //Queue the core updating code on the dispatcher without waiting for it, so that
+            //StopTimer on the UI thread never waits for a tick that waits for the UI thread;
+            //RenderNextFrame sets the updating flag back
+            Dispatcher.BeginInvoke(DispatcherPriority.Normal, 
                 new Action(RenderNextFrame));
-
-            //Set the updating flag back to false since we've completed our update
-            _frameUpdating = false;
         }
 
         /// <summary>
@@ -157,6 +153,12 @@ namespace TA.Server
         /// </summary>
         void RenderNextFrame()
         {
+            //Set the updating flag back since this update runs now
+            _frameUpdating = 0;
+
+            //A frame queued before the source was cleared has nothing to show
+            if (_animation == null) return;
+
             //Set the new current bitmap source to the next frame of the GIF;
             Source = _animation.Frames[_currentFrame]; 
 
@@ -170,7 +172,18 @@ namespace TA.Server
 
         #endregion
 
-        #region Unload Handling
+        #region Load and Unload Handling
+
+        /// <summary>
+        /// Starts the animation again for the current source when the control is loaded after
+        /// an unload stopped it.
+        /// </summary>
+        /// <param name="sender">Sending object.</param>
+        /// <param name="e">Event args.</param>
+        void AnimatedGIFViewer_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_frameTimer == null) UpdateAnimatedGIF();
+        }
 
         /// <summary>
         /// Handles the control unloading by shutting off the timer (calling the
@@ -197,10 +210,11 @@ namespace TA.Server
                 AutoResetEvent _eventHandle = new AutoResetEvent(false);
                 _frameTimer.Dispose(_eventHandle);
                 // Waits at most 500 ms; after that, stopping goes on even if a callback is still
-                // running.
-                _eventHandle.WaitOne(500); //wait for callbacks to end
+                // running, and the handle is left open for the timer to signal later.
+                if (_eventHandle.WaitOne(500)) //wait for callbacks to end
+                    _eventHandle.Close();
                 // Cleared so the next timer's ticks are not skipped by a flag left set.
-                _frameUpdating = false;     //just in case a callbackwas aborted
+                _frameUpdating = 0;     //just in case a callbackwas aborted
 
                 // Null marks that no timer runs, so a second StopTimer call does nothing.
                 _frameTimer = null;           
