@@ -25,7 +25,7 @@ namespace TA.Server.Classes
        
         public ServerLogs()
         {
-            // The thread culture is replaced for the life of this object so Convert.ToDateTime
+            // The thread culture is replaced until LoadLogEntries ends so Convert.ToDateTime
             // reads filter and log dates as day/month/year.
             OldCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Globalization.CultureInfo CultureInfo = new System.Globalization.CultureInfo(OldCulture.Name);
@@ -34,16 +34,8 @@ namespace TA.Server.Classes
             System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo;
         }
         /// <summary>
-        /// The culture is put back only when the finalizer runs, which is on the finalizer thread,
-        /// so the thread that built this object keeps the d/M/yyyy culture.
-        /// </summary>
-        ~ServerLogs()
-        {
-            System.Threading.Thread.CurrentThread.CurrentCulture = OldCulture;
-        }
-        /// <summary>
         /// Returns the passed table unchanged when the file is missing or any step throws, so
-        /// callers must handle null.
+        /// callers must handle null. Puts back the culture that the constructor replaced.
         /// </summary>
         public DataTable LoadLogEntries(String xmlFile, DataTable dt)
         {
@@ -75,6 +67,7 @@ namespace TA.Server.Classes
             finally
             {
                 Mouse.OverrideCursor = null;
+                System.Threading.Thread.CurrentThread.CurrentCulture = OldCulture;
             }
 
         }
