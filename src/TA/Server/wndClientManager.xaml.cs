@@ -70,7 +70,12 @@ namespace TA.Server
             {
                 ClearFields();
                 _IsNew = true;
-                rdoManual.IsChecked = true;
+                // Checked does not fire when manual is still checked from before, yet an edit of
+                // a directory client may have switched the panels, so they are set here then.
+                if (rdoManual.IsChecked == true)
+                    rdo_Checked(rdoManual, e);
+                else
+                    rdoManual.IsChecked = true;
                 ShowPopup(ProcessMemoryAccess.LoadConfigString(18010));
             }
         }
@@ -213,9 +218,11 @@ namespace TA.Server
             }
             catch (Exception ex)
             {
-                // Any exception here is logged and swallowed, so the window stays open; the wait
-                // cursor set above is not reset on this path.
+                // Any exception here is logged and shown, and the wait cursor set above is reset;
+                // the window stays open.
                 ApplicationLog.Write(ApplicationLog.LogTypes.ERROR, ApplicationLog.Modules.CMS, new System.Diagnostics.StackFrame(0).GetMethod().Name, string.Empty, ex);
+                Mouse.OverrideCursor = null;
+                MessageBox.Show(ex.Message, AAESConstants.TAServer, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -422,13 +429,18 @@ namespace TA.Server
                     try
                     {
                         var domain = Domain.GetCurrentDomain(); //take network domain
+                        string domainName = domain.ToString();
+                        // The server name comes back fully qualified, so it is split on '.'
+                        // and only the first label is shown; a name without dots is used
+                        // whole. It is read here from the same domain, off the UI thread, and
+                        // the domain and its entry are released.
+                        string[] servername;
+                        using (domain)
+                        using (System.DirectoryServices.DirectoryEntry entry = domain.GetDirectoryEntry())
+                            servername = entry.Options.GetCurrentServerName().ToString().Split(new char[] { '.' });
                         Action action = () =>
                         {
-                            txtDomain.Text = domain.ToString();
-                            // The server name comes back fully qualified, so it is split on '.'
-                            // and only the first label is shown; a name without dots is used
-                            // whole.
-                            string[] servername = System.DirectoryServices.ActiveDirectory.Domain.GetCurrentDomain().GetDirectoryEntry().Options.GetCurrentServerName().ToString().Split(new char[] { '.' });
+                            txtDomain.Text = domainName;
                             txtServer.Text = servername[0].Trim();
                             txtADUsername.Text = Environment.UserName;
                             popupConnect.IsOpen = false;
