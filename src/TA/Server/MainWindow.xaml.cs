@@ -195,10 +195,10 @@ namespace TA.Server
                 // The service name is placed inside a WQL string literal. Backslashes and single
                 // quotes are escaped so the name cannot end the literal early.
                 string query = string.Format("SELECT ProcessId FROM Win32_Service WHERE Name = '{0}'", sc.ServiceName.Replace("\\", "\\\\").Replace("'", "\\'"));
-                System.Management.ManagementObjectSearcher search = new System.Management.ManagementObjectSearcher(query);
+                using (System.Management.ManagementObjectSearcher search = new System.Management.ManagementObjectSearcher(query))
                 if (search != null)
                 {
-                    System.Management.ManagementObjectCollection collection = search.Get();
+                    using (System.Management.ManagementObjectCollection collection = search.Get())
                     // If several rows come back, the last one wins. With no rows the status stays
                     // empty, and the service is then left alone.
                     foreach (System.Management.ManagementObject obj in collection)

@@ -24,8 +24,8 @@ namespace TA.Server
             this.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
         } 
         /// <summary>
-        /// Only Top is recomputed, as half the gap between owner height and this window's height;
-        /// width is read but unused, and Top is not offset by the owner's position.
+        /// Only Top is recomputed, as the owner's Top plus half the gap between owner height and
+        /// this window's height; width is read but unused.
         /// </summary>
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -33,7 +33,7 @@ namespace TA.Server
                 return;
             double height = Owner.ActualHeight;
             double width = Owner.ActualWidth;
-            this.Top = (height - this.ActualHeight) / 2;
+            this.Top = Owner.Top + (height - this.ActualHeight) / 2;
         }
 
     }

@@ -262,9 +262,9 @@ MessageBox.Show(Application.Current.Resources["ResProblemAddFolder"].ToString(),
         private void contextMenuDeleteFolder_Click(Object sender, RoutedEventArgs e)
         {
             string selectedItem = Convert.ToString((objTaskWindow.treeviewTasks.SelectedItem as TreeViewItem).Tag);
-            // The prompt shows the path from "TestSteps" onward, or the whole path when it has no
-            // such folder.
-            MessageBoxResult answer = MessageBox.Show(String.Format(Application.Current.Resources["ResDeleteFolder"].ToString(), selectedItem.Substring(Math.Max(0, selectedItem.IndexOf(@"TestSteps")))), AAESConstants.TAServer, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
+            // The prompt shows the path from "TestSteps" onward in any case, as the tree compares
+            // it, or the whole path when it has no such folder.
+            MessageBoxResult answer = MessageBox.Show(String.Format(Application.Current.Resources["ResDeleteFolder"].ToString(), selectedItem.Substring(Math.Max(0, selectedItem.IndexOf(@"TestSteps", StringComparison.OrdinalIgnoreCase)))), AAESConstants.TAServer, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
             if (answer == MessageBoxResult.Yes)
             {
                 this.DeleteFolder(selectedItem);
@@ -438,7 +438,9 @@ this.objTaskWindow.dgTaskSelection.DataContext=null;
 } 
 } 
 } 
-}catch {
+}catch(Exception ex) {
+ApplicationLog.Write(ApplicationLog.LogTypes.Error, ApplicationLog.Modules.Server, (new StackTrace()).GetFrame(0).GetMethod().Name, String.Empty, ex);
+MessageBox.Show(ex.Message, AAESConstants.TAServer, MessageBoxButton.OK, MessageBoxImage.Error);
 } 
 } 
 
