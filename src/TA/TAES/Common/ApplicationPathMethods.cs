@@ -5,8 +5,8 @@
  * CheckAccessOfApplicationPath prepare and probe it, and CloseApplications stops the running
  * server. TransferFiles and VerifyTransferFiles copy and check the tree, and UpdateSettingFile
  * records both paths and a restart flag in the settings file. RollBack removes a half-built
- * target that CreateApplicationFolder made, and DeleteOldPath, run on a later start, deletes the previous folder that the settings
- * file names.
+ * target that CreateApplicationFolder made, and DeleteOldPath, run on a later start, deletes the
+ * previous folder that the settings file names.
  */
 using System;
 using System.Diagnostics;
