@@ -1,5 +1,5 @@
 /*
- * The missing members of the provider: its state, the hardware sources, the externs, the policy and
+ * The provider's state, the hardware sources, the externs, the policy and
  * evaluation state types, and the core check eZeeNoO4q.
  */
 using System;
