@@ -338,10 +338,10 @@ namespace TA.Server
                 // A change that removed nothing carries no earlier row to go back to, so it is
                 // ignored.
                 if (e.RemovedItems.Count == 0) return;
-                    // The handler detaches itself before the selection is restored, otherwise
-                    // setting SelectedIndex below would raise this event again and show the
-                    // message in a loop.
-                    dgClientDetails.SelectionChanged -= new SelectionChangedEventHandler(dgClientDetails_SelectionChanged);
+                // The handler detaches itself before the selection is restored, otherwise
+                // setting SelectedIndex below would raise this event again and show the
+                // message in a loop.
+                dgClientDetails.SelectionChanged -= new SelectionChangedEventHandler(dgClientDetails_SelectionChanged);
                 // Restoring the selection is deferred to ContextIdle so it runs after the grid has
                 // finished its own selection change; setting it inside the event would be
                 // overridden.
