@@ -97,9 +97,9 @@ namespace TA.Server
            
             if (license.IsTrialVersion)
             {
-                TA.Server.Windows.wndTryIt windndTryIst = new TA.Server.Windows.wndTryIt();
-                windndTryIst.ShowDialog();
-                if (windndTryIst.DialogResult != true) return false;
+                TA.Server.Windows.wndTryIt tryItWindow = new TA.Server.Windows.wndTryIt();
+                tryItWindow.ShowDialog();
+                if (tryItWindow.DialogResult != true) return false;
             }
             return true;
         }
@@ -282,10 +282,10 @@ namespace TA.Server
                 _TrayMenu.Items.Add(clientManagerMenuItem);
 
 
-                System.Windows.Forms.ToolStripMenuItem timeZoneMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-                timeZoneMenuItem.Text = AAESConstants.MenuSettings;
-                timeZoneMenuItem.Click += new EventHandler(btnSettings_Click);
-                _TrayMenu.Items.Add(timeZoneMenuItem);
+                System.Windows.Forms.ToolStripMenuItem settingsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+                settingsMenuItem.Text = AAESConstants.MenuSettings;
+                settingsMenuItem.Click += new EventHandler(btnSettings_Click);
+                _TrayMenu.Items.Add(settingsMenuItem);
 
                 System.Windows.Forms.ToolStripSeparator LicenceLine = new System.Windows.Forms.ToolStripSeparator();
                 _TrayMenu.Items.Add(LicenceLine);
@@ -321,11 +321,11 @@ namespace TA.Server
                 System.Windows.Forms.ToolStripSeparator LineExit = new System.Windows.Forms.ToolStripSeparator();
                 _TrayMenu.Items.Add(LineExit);
 
-                System.Windows.Forms.ToolStripMenuItem clientOpenline = new System.Windows.Forms.ToolStripMenuItem();
-                clientOpenline.Text = AAESConstants.TAServer;
-                clientOpenline.Font = new System.Drawing.Font(clientOpenline.Font.Name, clientOpenline.Font.Size, System.Drawing.FontStyle.Bold);
-                clientOpenline.Click += new EventHandler(ShowMainWindowMenuItem_Click);
-                _TrayMenu.Items.Add(clientOpenline);
+                System.Windows.Forms.ToolStripMenuItem showMainWindowMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+                showMainWindowMenuItem.Text = AAESConstants.TAServer;
+                showMainWindowMenuItem.Font = new System.Drawing.Font(showMainWindowMenuItem.Font.Name, showMainWindowMenuItem.Font.Size, System.Drawing.FontStyle.Bold);
+                showMainWindowMenuItem.Click += new EventHandler(ShowMainWindowMenuItem_Click);
+                _TrayMenu.Items.Add(showMainWindowMenuItem);
 
 
                 System.Windows.Forms.ToolStripMenuItem mnuExit = new System.Windows.Forms.ToolStripMenuItem();

@@ -82,7 +82,7 @@ namespace TA.Server
 
         #region EVENTS - UI 
 
-        private void txtMinimizeServer_Click(object sender, MouseButtonEventArgs e)
+        private void txtSettings_Click(object sender, MouseButtonEventArgs e)
         {
             try
             {
@@ -347,11 +347,11 @@ namespace TA.Server
                         clickedItem.ContextMenu = objTaskWindow.treeviewTasks.Resources["UTMM"] as ContextMenu;
                         if (parentItem.ToLower() == "TestSteps".ToLower())
                         {
-                            // isValidDirectory returns false only when the cast throws, which
+                            // hasParentItem returns false only when the cast throws, which
                             // happens when the "TestSteps" node sits directly under the
                             // TreeView. In that case menu items 1 and 2 are disabled for its
                             // children.
-                            if (!isValidDirectory((TreeViewItem)clickedItem.Parent))
+                            if (!hasParentItem((TreeViewItem)clickedItem.Parent))
                             {
                                 if (clickedItem.ContextMenu.Items.Count > 0)
                                 {
@@ -423,17 +423,17 @@ namespace TA.Server
                             {
                                 // The companion name comes from swapping the extension. For example, "r.aatrep" gives "r.html" and
                                 // "c.acfgdef" gives "c.aest".
-                                string fileWithXLS = string.Empty;
+                                string companionFile = string.Empty;
                                 switch (selectedTask.Type)
                                 {
-                                    case "Report": fileWithXLS = selectedTask.Name.Replace(".aatrep", ".html"); break;
-                                    case "TestReport": fileWithXLS = selectedTask.Name.Replace(".aatstructrep", ".aatrep"); break;
-                                    case "Configuration": fileWithXLS = selectedTask.Name.Replace(".acfgdef", ".aest"); break;
-                                    case "Document": fileWithXLS = selectedTask.Name.Replace(".acfgdoc", ".aatstructrep"); break;
+                                    case "Report": companionFile = selectedTask.Name.Replace(".aatrep", ".html"); break;
+                                    case "TestReport": companionFile = selectedTask.Name.Replace(".aatstructrep", ".aatrep"); break;
+                                    case "Configuration": companionFile = selectedTask.Name.Replace(".acfgdef", ".aest"); break;
+                                    case "Document": companionFile = selectedTask.Name.Replace(".acfgdoc", ".aatstructrep"); break;
                                 }
                                 // The companion's folder is found the same way as the main file's: substitute its name into
                                 // FilePath, then strip AppPath, the leading separator and the file name.
-                                rmsResult = objBLRms.DeleteFile(fileWithXLS, selectedTask.FilePath.Replace(selectedTask.Name, fileWithXLS).Replace(AAESConstants.AppPath, "").Remove(0, 1).Trim().Replace(@"\" + fileWithXLS, ""), selectedTask.ID, Environment.MachineName, AAESConstants.SERVERADMIN, false);
+                                rmsResult = objBLRms.DeleteFile(companionFile, selectedTask.FilePath.Replace(selectedTask.Name, companionFile).Replace(AAESConstants.AppPath, "").Remove(0, 1).Trim().Replace(@"\" + companionFile, ""), selectedTask.ID, Environment.MachineName, AAESConstants.SERVERADMIN, false);
                             }
                             listTaskIDFromDB.Remove(taskMgtWindow.dgTaskSelection.CurrentItem as Task);
                             Task selectedObject = listRemoveSelectedTask.Where(x => x.ID.Equals(selectedTask.ID)).FirstOrDefault();
@@ -709,7 +709,7 @@ namespace TA.Server
         /// <summary>
         /// The method which tells whether the parent of the given item can be read as a tree view item
         /// </summary>
-        private bool isValidDirectory(TreeViewItem tviItem)
+        private bool hasParentItem(TreeViewItem tviItem)
         {
             try
             {

@@ -27,7 +27,7 @@ namespace TA.Server
             // SelectedADUser starts as null, so a listener can tell that Close was pressed rather
             // than OK.
             SelectedADUser = null;
-            Loaded();
+            SetIcon();
         }
 
         public event RoutedEventHandler AddADUserClosed
@@ -50,7 +50,7 @@ namespace TA.Server
 
         #region Private methods
 
-        private void Loaded()
+        private void SetIcon()
         {
             try
             {

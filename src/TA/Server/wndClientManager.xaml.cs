@@ -581,13 +581,13 @@ namespace TA.Server
             // records count is 0 and enable the add button
             if (clientsInfo.Value != null && clientsInfo.Value.Count == 0)
             {
-                ImgDownload(ProcessMemoryAccess.LoadConfigString(19102));
-                ImgCreate(ProcessMemoryAccess.LoadConfigString(19108));
+                ImgDelete(ProcessMemoryAccess.LoadConfigString(19102));
+                ImgEdit(ProcessMemoryAccess.LoadConfigString(19108));
             }
             else
             {
-                ImgDownload(ProcessMemoryAccess.LoadConfigString(19114));
-                ImgCreate(ProcessMemoryAccess.LoadConfigString(19120));
+                ImgDelete(ProcessMemoryAccess.LoadConfigString(19114));
+                ImgEdit(ProcessMemoryAccess.LoadConfigString(19120));
             }
         }
 
@@ -871,16 +871,16 @@ namespace TA.Server
         /// </summary>
         private void ImgFooter(string gifImage)
         {
-            ImgUpate(gifImage);
-            ImgCreate(gifImage);
-            ImgDownload(gifImage);
+            ImgAdd(gifImage);
+            ImgEdit(gifImage);
+            ImgDelete(gifImage);
         }
 
         /// <summary>
         /// Selects the file name as per the cursor and sets the same to the icon
         /// </summary>
         /// <param name="gifImage"></param>
-        private void ImgDownload(string gifImage)
+        private void ImgDelete(string gifImage)
         {
             try
             {
@@ -893,7 +893,7 @@ namespace TA.Server
             }
         }
 
-        private void ImgCreate(string gifImage)
+        private void ImgEdit(string gifImage)
         {
 
             try
@@ -910,7 +910,7 @@ namespace TA.Server
         /// Selects the file name as per the cursor and sets the same to the icon
         /// </summary>
         /// <param name="gifImage"></param>
-        private void ImgUpate(string gifImage)
+        private void ImgAdd(string gifImage)
         {
             try
             {

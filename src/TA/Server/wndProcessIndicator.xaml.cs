@@ -437,9 +437,9 @@ namespace TA.Server
             {
                 // The WMI query returns the service's ProcessId. It reads 0 when the service is
                 // not running.
-                string serviceName = string.Format("SELECT ProcessId FROM Win32_Service where Name='{0}'", scServer.ServiceName);
+                string query = string.Format("SELECT ProcessId FROM Win32_Service where Name='{0}'", scServer.ServiceName);
                 string processId = string.Empty;
-                using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(serviceName))
+                using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(query))
                 using (System.Management.ManagementObjectCollection collection = searcher.Get())
                 foreach (System.Management.ManagementObject obj in collection)
                 {

@@ -22,7 +22,7 @@ namespace TA.Server
     public partial class wndSysTrayContainer : Window
     {
         CMSBusiness CMS;
-        string RegistryKey = Routines.GetApplicationPath() + @"\TA.TAES.Server.exe.config";
+        string ServerConfigFile = Routines.GetApplicationPath() + @"\TA.TAES.Server.exe.config";
         AAESLicense License;
 
         public wndSysTrayContainer()
@@ -30,10 +30,10 @@ namespace TA.Server
             CMS = new CMSBusiness();
             License = new AAESLicense();
             InitializeComponent();
-            InitializeTrayIcon();
+            InitializeWindowIcon();
             txtAppTitle.Text = AAESConstants.TAServer;
             txtRegisteredTo.Text = "Registered to: " + (License.IsTrialVersion ? "Trial" : License.Owner);
-            txtPort.Text = CMS.GetConfigSetting(RegistryKey, "Port");
+            txtPort.Text = CMS.GetConfigSetting(ServerConfigFile, "Port");
             // The same form that ValidateData compares, so OK without a browse flags no path change.
             txtApplicationPath.Text = Routines.GetApplicationPath();
         }
@@ -41,7 +41,7 @@ namespace TA.Server
         /// <summary>
         /// Initializes the window icon.
         /// </summary>
-        private void InitializeTrayIcon()
+        private void InitializeWindowIcon()
         {
             try
             {
@@ -64,7 +64,7 @@ namespace TA.Server
                 ConfigSection Config = new ConfigSection();
                 Config.Name = "Port";
                 Config.Value = txtPort.Text.Trim();
-                CMS.SetConfigSetting(RegistryKey, Config);
+                CMS.SetConfigSetting(ServerConfigFile, Config);
             }
             catch (Exception ex)
             {
@@ -134,7 +134,7 @@ namespace TA.Server
             // The service is only stopped and restarted when the entered port differs from the
             // stored one. The comparison is an exact string match, so "080" against a stored "80"
             // counts as a change.
-            if (!txtPort.Text.Equals(CMS.GetConfigSetting(RegistryKey, "Port")))
+            if (!txtPort.Text.Equals(CMS.GetConfigSetting(ServerConfigFile, "Port")))
             {
                 // If no installed service matches TASServiceName, nothing is saved and the window
                 // closes, because the new port could not take effect without that service.
@@ -333,7 +333,7 @@ namespace TA.Server
         {
             // Enables Apply only when the text differs from the stored port. Typing the original
             // value back does not disable it again.
-            if (!txtPort.Text.Equals(CMS.GetConfigSetting(RegistryKey, "Port")))
+            if (!txtPort.Text.Equals(CMS.GetConfigSetting(ServerConfigFile, "Port")))
                 btnApply.IsEnabled = true;
         }
 
