@@ -54,7 +54,7 @@ namespace Microsoft.Shell
             finally
             {
                 // Frees the array even when copying throws.
-                IntPtr p = LocalFree(argv);
+                LocalFree(argv);
             }
         }
 

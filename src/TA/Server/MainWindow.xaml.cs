@@ -537,10 +537,9 @@ namespace TA.Server
 
             try
             {
-                String sourcePath = licPath;
                 String destPath = AppDomain.CurrentDomain.BaseDirectory + Constants.BACKWARD_SLASH + AAESConstants.LicenseFileName;
 
-                System.IO.FileInfo fileInfo = new System.IO.FileInfo(sourcePath);
+                System.IO.FileInfo fileInfo = new System.IO.FileInfo(licPath);
                 System.IO.FileInfo destFileInfo = new System.IO.FileInfo(destPath);
 
                 // A file chosen from the install folder is the licence already in use. Copying it
@@ -564,7 +563,7 @@ namespace TA.Server
                 if (System.IO.File.Exists(destPath))
                     System.IO.File.Delete(destPath);
 
-                System.IO.File.Copy(sourcePath, destPath, true);
+                System.IO.File.Copy(licPath, destPath, true);
 
                 try
                 {
@@ -798,7 +797,7 @@ namespace TA.Server
                     // icon stays in the notification area.
                     _FormIcon.Visible = false;
                     _FormIcon.Icon = null;
-                    _FormIcon.Dispose(); ;
+                    _FormIcon.Dispose();
                 }
                 Environment.Exit(1);
             }

@@ -25,14 +25,13 @@ namespace TA.Server
         } 
         /// <summary>
         /// Only Top is recomputed, as the owner's Top plus half the gap between owner height and
-        /// this window's height; width is read but unused.
+        /// this window's height.
         /// </summary>
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             if (this.Owner == null)
                 return;
             double height = Owner.ActualHeight;
-            double width = Owner.ActualWidth;
             this.Top = Owner.Top + (height - this.ActualHeight) / 2;
         }
 

@@ -109,7 +109,7 @@ namespace TA.Server
                     dv.Sort = "Time DESC";
                     // Shows the three newest entries by full timestamp, while TotalRequest counts
                     // every match and is passed to the full log window.
-                    DGResult.DataContext = dv.ToTable().AsEnumerable().Take(3).CopyToDataTable();
+                    DGResult.DataContext = dv.ToTable().AsEnumerable().Take(AAESConstants.TOP_RECENT_THREE).CopyToDataTable();
                     TotalRequest = dt.Rows.Count;
                 }
                 else

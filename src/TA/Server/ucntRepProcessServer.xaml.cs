@@ -504,7 +504,6 @@ namespace TA.Server
                 tviRoot.Header = GetDirectoryName(stfpath);
                 tviRoot.Tag = stfpath;
 
-                TreeViewItem tviTempRoot = this.objTaskWindow.treeviewTasks.Items.OfType<TreeViewItem>().Where(x => x.Header.Equals(tviRoot.Header)).FirstOrDefault();
                 this.objTaskWindow.treeviewTasks.Items.Add(tviRoot);
                 PopulateFolders(tviRoot);
 
@@ -658,10 +657,9 @@ namespace TA.Server
                 {
                     try
                     {
-                        string filePath = currentFile;
-                        string fileName = filePath.Substring(filePath.LastIndexOf("\\") + 1);
+                        string fileName = currentFile.Substring(currentFile.LastIndexOf("\\") + 1);
                         // Same derivation as for single files. "AppPath\T\a.x" gives "T".
-                        string strRMSDatabasePath = filePath.Replace(AAESConstants.AppPath, "").Remove(0, 1).Trim().Replace(@"\" + fileName, "");
+                        string strRMSDatabasePath = currentFile.Replace(AAESConstants.AppPath, "").Remove(0, 1).Trim().Replace(@"\" + fileName, "");
 
                         // ID 0 is passed because files found on disk carry no store ID here.
                         objBLRms.DeleteFile(fileName, strRMSDatabasePath, 0, Environment.MachineName, AAESConstants.SERVERADMIN, false);
@@ -694,9 +692,8 @@ namespace TA.Server
                 // Folder permissions are dropped only once the directory has really been removed.
                 if (!Directory.Exists(directory))
                 {
-                    string folderName = directory;
                     // For AppPath + "\T\F", this gives "T\F".
-                    string strRMSDatabasePath = folderName.Replace(AAESConstants.AppPath, "").Remove(0, 1).Trim();
+                    string strRMSDatabasePath = directory.Replace(AAESConstants.AppPath, "").Remove(0, 1).Trim();
                     objBLCMS.ReplaceDeleteFolderPermissions(strRMSDatabasePath, string.Empty, @"\");
                 }
             }

@@ -406,7 +406,7 @@ namespace TA.Server
             // The two radio buttons are told apart by their content text, so the manual button's
             // content must match the enum name and the directory button's content the shared
             // constant.
-            if (((RadioButton)sender).Content.ToString().Equals(AAESConstants.ACTIVEDIR.ToString()))
+            if (((RadioButton)sender).Content.ToString().Equals(AAESConstants.ACTIVEDIR))
             {
                 grdAD.Visibility = Visibility.Visible;
                 grdManual.Visibility = Visibility.Collapsed;
@@ -486,11 +486,9 @@ namespace TA.Server
 
             try
             {
-                string errorDetails = string.Empty;
-
                 // The field checks run twice here, the second time only for the test; each run
                 // moves focus to the first empty field.
-                errorDetails = GetADErrorDetails();
+                string errorDetails = GetADErrorDetails();
 
                 if (!string.IsNullOrWhiteSpace(GetADErrorDetails()))
                 {
@@ -845,8 +843,7 @@ namespace TA.Server
                         TxtEditedUser.ToolTip = thisclient.UserName; 
                         txtFooterNote.Text = ProcessMemoryAccess.LoadConfigString(20000);
                     }
-                    PermissionsDC permissions = new PermissionsDC();
-                    permissions = thisclient.PermissionsGranted;
+                    PermissionsDC permissions = thisclient.PermissionsGranted;
                     // Editing expects at least one folder entry and reads only the first; a client
                     // with none throws here.
                     FolderInfo thisfolder = permissions.Directories[0];

@@ -101,10 +101,9 @@ namespace TA.Server
 
         private void txtPort_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            String input = e.Text;
             // Checks every character in the composed input, so pasted or IME text is rejected
             // whole if any part is not a digit. This event does not cover deleting text.
-            foreach (var c in input)
+            foreach (var c in e.Text)
             {
                 if (!Char.IsDigit(c))
                 {
