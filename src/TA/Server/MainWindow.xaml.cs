@@ -181,9 +181,6 @@ namespace TA.Server
             {
                 _timer.Start();
             }
-
-            return;
-
         }
 
         public static void StartServerService()
@@ -876,7 +873,6 @@ namespace TA.Server
         {
             if (e.Key == Key.F1)
                 AAESConstants.ShowHelp(1001, "index.html#CSH/ServerManager/URH_ServerManagerUI.htm");
-            return;
         }
 
         private void ShowMainWindowMenuItem_Click(object Sender, EventArgs e)

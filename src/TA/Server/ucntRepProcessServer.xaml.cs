@@ -184,7 +184,7 @@ namespace TA.Server
         {
             try
             {
-                TreeViewItem tviSelected = (((wndTaskManager)sender).treeviewTasks.SelectedItem as TreeViewItem);
+                TreeViewItem tviSelected = ((wndTaskManager)sender).treeviewTasks.SelectedItem as TreeViewItem;
 
                 // The label shows the path relative to AppPath. The full path goes in the tooltip, and both
                 // are set only when the Tag contains AppPath.
@@ -289,7 +289,7 @@ namespace TA.Server
                     // deleted root is not refreshed.
                     if (clickedItem.Parent.GetType() == typeof(TreeViewItem))
                     {
-                        (((TreeViewItem)clickedItem.Parent)).IsSelected = true;
+                        ((TreeViewItem)clickedItem.Parent).IsSelected = true;
                         treeViewFolders_MouseDoubleClick(objTaskWindow.treeviewTasks, null);
                     }
                 }
@@ -315,7 +315,7 @@ namespace TA.Server
                 }
                 else if (tviSelected.Parent.GetType() == typeof(TreeViewItem))
                 {
-                    (((TreeViewItem)tviSelected.Parent)).IsSelected = true;
+                    ((TreeViewItem)tviSelected.Parent).IsSelected = true;
                     treeViewFolders_MouseDoubleClick(objTaskWindow.treeviewTasks, null);
                 }
             }

@@ -279,7 +279,7 @@ namespace TA.Server
                 if (result == MessageBoxResult.No) return;
 
                 // The selected row's object is passed straight to the delete call.
-                Result output = cmsBusiness.DeleteClient((dgClientDetails.SelectedItems[0] as ClientInfo));
+                Result output = cmsBusiness.DeleteClient(dgClientDetails.SelectedItems[0] as ClientInfo);
                 if (output == null)
                 {
                     MessageBox.Show(String.Format(ProcessMemoryAccess.LoadConfigString(18550), (dgClientDetails.SelectedItems[0] as ClientInfo).UserName), AAESConstants.TAServer, MessageBoxButton.OK, MessageBoxImage.Error);

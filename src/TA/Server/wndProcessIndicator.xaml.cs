@@ -401,7 +401,7 @@ namespace TA.Server
                 try
                 {
                     // Stop is only called on a service that is not already stopped.
-                    if (!(scServer.Status).Equals(ServiceControllerStatus.Stopped))
+                    if (!scServer.Status.Equals(ServiceControllerStatus.Stopped))
                     {
                         scServer.Stop();
                         scServer.WaitForStatus(ServiceControllerStatus.Stopped, timeSpan);
@@ -425,7 +425,7 @@ namespace TA.Server
             ServiceController scServer = ServiceController.GetServices().Where(e => e.ServiceName == AAESConstants.TASServiceName).FirstOrDefault();
             if (scServer != null)
             {
-                return (scServer.Status).Equals(ServiceControllerStatus.Stopped);
+                return scServer.Status.Equals(ServiceControllerStatus.Stopped);
             }
             return false;
         }

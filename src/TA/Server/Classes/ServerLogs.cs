@@ -100,12 +100,12 @@ namespace TA.Server.Classes
                     // status must match exactly.
                     if (FilterOptions.Status.Equals(OperationStatus.Successed.ToString()))
                     {
-                        if (!((ele.Element("OperationStatus").Value).Equals(OperationStatus.SuccessedWithWarning.ToString()) || (ele.Element("OperationStatus").Value).Equals(FilterOptions.Status)))
+                        if (!(ele.Element("OperationStatus").Value.Equals(OperationStatus.SuccessedWithWarning.ToString()) || ele.Element("OperationStatus").Value.Equals(FilterOptions.Status)))
                             return false;
                     }
                     else
                     {
-                        if (!(ele.Element("OperationStatus").Value).Equals(FilterOptions.Status))
+                        if (!ele.Element("OperationStatus").Value.Equals(FilterOptions.Status))
                             return false;
                     }
 
