@@ -231,7 +231,7 @@ namespace TA.Server
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Window1_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // The window is recentred on the primary screen after every size change, since its
             // height follows its content.
